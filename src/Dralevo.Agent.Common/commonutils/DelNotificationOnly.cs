@@ -1,0 +1,4 @@
+namespace BribeRo.commonutils
+{
+    public delegate void delNotificationOnly();
+}

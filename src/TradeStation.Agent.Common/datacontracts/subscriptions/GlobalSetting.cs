@@ -1,0 +1,10 @@
+namespace BribeRo.datacontracts.subscriptions
+{
+    using System;
+    
+    public class GlobalSetting
+    {
+        public int LastSessionId { get; set; }
+        public DateTime LastUpdated { get; set; }
+    }
+}

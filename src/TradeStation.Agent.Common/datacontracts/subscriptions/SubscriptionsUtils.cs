@@ -1,0 +1,8 @@
+namespace BribeRo.datacontracts.subscriptions
+{
+    using System.Xml.Serialization;
+
+    public class SubscriptionsUtils
+    {
+    }
+}
