@@ -99,7 +99,7 @@ namespace BribeRo.commonutils
             try
             {
                 fixLogFile(filename);
-                var programDataFolder = DirectoryUtil.getProgramDirectory();
+                var programDataFolder = QuadaRoEnvironment.GetFolderPath(SpecialFolder.ProgramData);
                 Log4NetHelper.ConfigureFromFile(programDataFolder, filename);
 
                 log = Log4NetHelper.getLogInstance(typeof(CommonUtils));

@@ -1,6 +1,6 @@
 namespace BribeRo.commonutils.subscriptions
 {
-	using com.tradestation.commons;
+	using com.quadaro.commons;
 	using System;
 	using System.Collections.Generic;
 	using System.Diagnostics;
@@ -11,7 +11,7 @@ namespace BribeRo.commonutils.subscriptions
 	using System.Xml;
 	using System.Xml.Serialization;
 	using BribeRo.datacontracts.subscriptions;
-	using TradeStationNetworkLibrary.EasyLanguage;
+	using QuadaRoNetworkLibrary.EasyLanguage;
 	using DC = BribeRo.datacontracts.subscriptions;
 
 
