@@ -57,7 +57,8 @@ namespace Example
             VersionUtils.SerializeComponents(currentDir, new List<Component>() { app, indicator });
 
             String importedDir;
-            if (VersionUtils.AreProductComponentsImported(itemDir, currentDir, out importedDir))
+            bool imported = VersionUtils.AreProductComponentsImported(itemDir, currentDir, out importedDir);
+            if (imported)
             {
                 Console.WriteLine("Imported version: " + importedDir);
             }
@@ -75,7 +76,10 @@ namespace Example
             VersionUtils.UpdateBinaryVersion(true, "1.2.0.0", version.Components);
             VersionUtils.UpdateStrategyID(true, "5001", version.Components);
             VersionUtils.UpdateSubscriptionName(true, "Trend Rider Pro", version.Components);
-            VersionUtils.RemovePreviousComponents(true, VersionUtils.DeserializeComponents(importedDir), version.Components);
+            if (imported)
+            {
+                VersionUtils.RemovePreviousComponents(true, VersionUtils.DeserializeComponents(importedDir), version.Components);
+            }
 
             // only the current version's folder stays
             DirectoryUtil.RemovePreviousVersionDirectories(itemDir, currentDir);
