@@ -44,8 +44,8 @@ namespace BribeRo.commonutils.subscriptions
             {
                 try
                 {
-                    string sessionDir = Path.Combine(DirectoryUtil.getSessionDirectory("Session", sessionId), LSettings);
-                    PersistanceUtility.StoreObject(setting, sessionDir);
+                    string settingsFile = Path.Combine(DirectoryUtil.getSessionDirectory(DirectoryUtil.targetSession, sessionId), LSettings);
+                    PersistanceUtility.StoreObject(setting, settingsFile);
                     Log4NetHelper.LogInstance.Debug("settings has been stored");
                 }
                 catch (Exception ex)
@@ -66,11 +66,11 @@ namespace BribeRo.commonutils.subscriptions
             };
             try
             {
-                string sessionDir = Path.Combine(DirectoryUtil.getSessionDirectory("Session", sessionId), LSettings);
-                if (File.Exists(sessionDir))
+                string settingsFile = Path.Combine(DirectoryUtil.getSessionDirectory(DirectoryUtil.targetSession, sessionId), LSettings);
+                if (File.Exists(settingsFile))
                 {
                     object objSetting = setting;
-                    PersistanceUtility.ReadObject(ref objSetting, sessionDir);
+                    PersistanceUtility.ReadObject(ref objSetting, settingsFile);
                     setting = objSetting as LocalSetting;
                 }
             }
