@@ -4,7 +4,6 @@ namespace BribeRo.commonutils.subscriptions
 	using System;
 	using System.Collections.Generic;
 	using System.Diagnostics;
-	using System.Globalization;
 	using System.IO;
 	using System.Linq;
 	using System.Text;
@@ -89,7 +88,7 @@ namespace BribeRo.commonutils.subscriptions
             if (Directory.Exists(productDirectory))
             {
                 String[] directories = Directory.GetDirectories(productDirectory);
-                var decreasingDirs = directories.OrderByDescending(c => c.ToString(CultureInfo.InvariantCulture));
+                var decreasingDirs = directories.OrderByDescending(c => c);
                 foreach (var dir in decreasingDirs)
                 {
                     if (dir != versionDirectory && Directory.Exists(dir))
@@ -98,7 +97,6 @@ namespace BribeRo.commonutils.subscriptions
                         if (result)
                         {
                             versionImported = dir;
-                            result = true;
                             break;
                         }
                     }
